@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+using Ixdalin.Alarms.Api.Controllers.Api;
+using Ixdalin.Alarms.Contracts;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace Ixdalin.Alarms.Api.Models
+{
+    [DataContract]
+    public class AlarmAuditTrailModel : Contracts.Alarm
+    {
+        [IgnoreDataMember] 
+        public Guid? AlarmRuleId { get; set; }
+
+        [IgnoreDataMember] 
+        public AlarmRuleModel AlarmRule { get; set; }
+
+        [IgnoreDataMember]
+        AlarmRule Contracts.Alarm.AlarmRule => AlarmRule;
+
+        [DataMember, Required] 
+        public Guid Id { get; set; }
+
+        [DataMember, Required] 
+        public string Name { get; set; }
+
+        [DataMember] 
+        public string Description { get; set; }
+
+        [IgnoreDataMember] 
+        public string Instructions { get; set; }
+
+        [IgnoreDataMember] 
+        public string Notes { get; set; }
+
+        [DataMember, Required] 
+        public string SourceId { get; set; }
+        
+        [IgnoreDataMember]
+        IEnumerable<AlarmDetail> Contracts.Alarm.AlarmDetails => AlarmDetails;
+
+        [DataMember, Required]
+        [JsonConverter(typeof(StringEnumConverter))]
+        public AlarmStatus AlarmStatus { get; set; }
+
+        [DataMember, Required]
+        [JsonConverter(typeof(StringEnumConverter))]
+        public AlarmPriority AlarmPriority { get; set; }
+
+        [DataMember] 
+        public string Owner { get; set; }
+
+        [DataMember, Required] 
+        public DateTimeOffset CreatedOn { get; set; }
+
+        [DataMember, Required] 
+        public string CreatedBy { get; set; }
+
+        [DataMember]
+        public DateTimeOffset? LastUpdatedOn { get; set; }
+
+        [DataMember]
+        public string LastUpdatedBy { get; set; }
+
+        [DataMember] 
+        public DateTimeOffset? ResolvedOn { get; set; }
+
+        [DataMember] 
+        public string ResolvedBy { get; set; }
+
+        [DataMember] 
+        public string Resolution { get; set; }
+
+        [IgnoreDataMember]
+        IEnumerable<AlarmHistory> Contracts.Alarm.AlarmHistories => AlarmHistories;
+
+        [DataMember, Required]
+        [JsonConverter(typeof(StringEnumConverter))]
+        public AlarmCategory AlarmCategory { get; set; }
+
+        [IgnoreDataMember]
+        public string DivisionId { get; set; }
+
+        #region Explicit AlarmDetail
+
+        [DataMember]
+        public IEnumerable<AlarmDetailModel> AlarmDetails { get; set; } = new List<AlarmDetailModel>();
+
+        #endregion
+
+        #region Explicit AlarmHistory
+
+        [DataMember]
+        public IEnumerable<AlarmHistoryModel> AlarmHistories { get; set; } = new List<AlarmHistoryModel>();
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Ixdalin.Alarms.Contracts;
+
+namespace Ixdalin.Alarms.Api.Models
+{
+    public class AlarmEventTriggerModel : AlarmEventTrigger
+    {
+        public IEnumerable<string> EventSourceIds { get; set; } = default!;
+        public string EventTypeId { get; set; } = default!;
+        public string? EventDomainId { get; set; }
+        public AlarmPriority? PriorityOverride { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Ixdalin.Alarms.Contracts;
+
+namespace Ixdalin.Alarms.Api.Models
+{
+    public class AlarmQuery
+    {
+        public Guid? AlarmRuleId { get; set; }
+        public string SourceId { get; set; } = default!;
+        public AlarmPriority? Priority { get; set; } 
+        public AlarmStatus[] Status { get; set; } = default!;
+        public string Owner { get; set; } = default!;
+        public DateTimeOffset? CreatedFrom { get; set; }
+        public DateTimeOffset? CreatedUntil { get; set; }
+        public int Take { get; set; } = 100;
+    }
+}

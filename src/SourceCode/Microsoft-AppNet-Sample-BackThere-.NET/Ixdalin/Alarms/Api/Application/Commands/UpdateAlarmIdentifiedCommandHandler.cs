@@ -1,0 +1,18 @@
+using Ixdalin.Alarms.Api.Models;
+using Ixdalin.Alarms.Infrastructure.Idempotency;
+using MediatR;
+
+namespace Ixdalin.Alarms.Api.Application.Commands
+{
+    public class UpdateAlarmIdentifiedCommandHandler : IdentifiedCommandHandler<UpdateAlarmCommand, ApiResponse>
+    {
+        public UpdateAlarmIdentifiedCommandHandler(IMediator mediator, IRequestManager requestManager) : base(mediator, requestManager)
+        {
+        }
+
+        protected override ApiResponse CreateResultForDuplicateRequest()
+        {
+            return ApiResponse.Success;
+        }
+    }
+}
