@@ -33,7 +33,10 @@ namespace Ixdalin.Alarms.Api
             using (var scope = host.Services.CreateScope())
             {
                 var alarmContext = scope.ServiceProvider.GetService<AlarmContext>();
-                alarmContext.Database.Migrate();
+                if (alarmContext.Database.IsRelational())
+                    alarmContext.Database.Migrate();
+                else
+                    alarmContext.Database.EnsureCreated();
             }
             return host.RunAsync();
         }

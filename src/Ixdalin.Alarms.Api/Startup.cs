@@ -7,9 +7,7 @@ using Ixdalin.Ace.Hosting.Authentication;
 using Ixdalin.Ace.Hosting.Common;
 using Ixdalin.Ace.Hosting.Configuration;
 using Ixdalin.Ace.Hosting.Constants;
-using Ixdalin.Ace.Hosting.Filters;
 using Ixdalin.Ace.Hosting.Middleware;
-using Ixdalin.Ace.Hosting.Queries;
 using Ixdalin.Alarms.Api.Configuration;
 using Ixdalin.Alarms.Api.Extensions;
 using Ixdalin.Alarms.Api.Infrastructure.AutofacModules;
@@ -35,6 +33,8 @@ namespace Ixdalin.Alarms.Api
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public class Startup
     {
+        private static readonly string InMemoryDatabaseName = Guid.NewGuid().ToString();
+
         public Startup(IConfiguration configuration, IHostEnvironment environment)
         {
             Configuration = configuration ?? throw new ArgumentNullException(nameof(configuration));
@@ -66,7 +66,7 @@ namespace Ixdalin.Alarms.Api
                 // use InMemoryDatabase for component tests
                 if (CurrentEnvironment.IsComponentTesting())
                 {
-                    options.UseInMemoryDatabase(Guid.NewGuid().ToString());
+                    options.UseInMemoryDatabase(InMemoryDatabaseName);
                     return;
                 }
 

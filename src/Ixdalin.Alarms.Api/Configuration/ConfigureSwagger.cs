@@ -71,7 +71,7 @@ namespace Ixdalin.Alarms.Api.Configuration
                 options.SchemaFilter<AutoRestReverseAllOfPropertiesFilter>();
                 options.ParameterFilter<AutoRestParameterFilter>();
 
-                options.EnableAnnotations(false);
+                options.EnableAnnotations(false, false);
 
             });
 

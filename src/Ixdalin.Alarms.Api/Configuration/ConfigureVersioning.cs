@@ -7,7 +7,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 {
     public static class ConfigureVersioning
     {
-        public static void AddCustomVersioningServices(this IServiceCollection services)
+        public static void AddVersioningForAlarms(this IServiceCollection services)
         {
             //Adds services required for all API versioning features.
             services.AddApiVersioning(options =>

@@ -3,7 +3,6 @@ using Ixdalin.Alarms.Api.Consumers;
 using GreenPipes;
 using MassTransit;
 using MassTransit.AutofacIntegration;
-using MassTransit.AutofacIntegration.ScopeProviders;
 using MassTransit.RabbitMqTransport;
 using Ixdalin.MessageBroker.Integration.Configuration;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.Events;

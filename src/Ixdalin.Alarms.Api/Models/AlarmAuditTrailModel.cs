@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using Ixdalin.Alarms.Api.Controllers.Api;
 using Ixdalin.Alarms.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

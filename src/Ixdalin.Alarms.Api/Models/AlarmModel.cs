@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Runtime.Serialization;
-using Ixdalin.Alarms.Api.Controllers.Api;
 using Ixdalin.Alarms.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -103,7 +103,7 @@ namespace Ixdalin.Alarms.Api.Application.DomainEventHandlers
                     continue;
                 }
 
-                var categoryIds = clientContext.AlarmCategories.Select(x => AlarmCategory.FromName(x).Id).ToHashSet();
+                var categoryIds = clientContext.AlarmCategories.Select(x => Domain.AggregatesModel.AlarmAggregate.AlarmCategory.FromName(x).Id).ToHashSet();
                 if (!categoryIds.Contains((int)alarm.AlarmCategory))
                 {
                     _logger.LogInformation("{0} connection not notified", connectionId);

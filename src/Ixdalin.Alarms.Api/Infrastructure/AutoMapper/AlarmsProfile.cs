@@ -32,13 +32,13 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
                 .ForMember(d => d.EventExternId, opt => opt.MapFrom(src => src.EventExternId))
                 .ForMember(d => d.EventDomainId, opt => opt.MapFrom(src => src.EventDomainId));
 
-            _ = CreateMap<AlarmStatus, Contracts.AlarmStatus>()
+            CreateMap<AlarmStatus, Contracts.AlarmStatus>()
                 .ConvertUsing(src => (Contracts.AlarmStatus)src.Id);
 
-            _ = CreateMap<AlarmPriority, Contracts.AlarmPriority>()
+            CreateMap<AlarmPriority, Contracts.AlarmPriority>()
                 .ConvertUsing(src => (Contracts.AlarmPriority)src.Id);
 
-            _ = CreateMap<AlarmCategory, Contracts.AlarmCategory>()
+            CreateMap<AlarmCategory, Contracts.AlarmCategory>()
                 .ConvertUsing(src => (Contracts.AlarmCategory)src.Id);
 
             _ = CreateMap<AlarmHistory, AlarmHistoryModel>();
@@ -66,13 +66,13 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
             _ = CreateMap<AlarmDetailModel, AlarmDetailDomain>()
                 .ForMember(d => d.EventDomainId, opt => opt.MapFrom(src => src.EventDomainId));
 
-            _ = CreateMap<Contracts.AlarmStatus, AlarmStatus>()
+            CreateMap<Contracts.AlarmStatus, AlarmStatus>()
                 .ConvertUsing(src => GetStatus(src));
 
-            _ = CreateMap<Contracts.AlarmPriority, AlarmPriority>()
+            CreateMap<Contracts.AlarmPriority, AlarmPriority>()
                 .ConvertUsing(src => GetPriority(src));
 
-            _ = CreateMap<Contracts.AlarmCategory, AlarmCategory>()
+            CreateMap<Contracts.AlarmCategory, AlarmCategory>()
                 .ConvertUsing(src => GetCategory(src));
 
             _ = CreateMap<AlarmHistoryModel, AlarmHistory>();

@@ -13,6 +13,8 @@ namespace Ixdalin.Alarms.Api.Application.Services.Events
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using AlarmEventTrigger = Ixdalin.Alarms.Domain.AggregatesModel.AlarmRuleAggregate.AlarmEventTrigger;
+    using AlarmRule = Ixdalin.Alarms.Domain.AggregatesModel.AlarmRuleAggregate.AlarmRule;
 
     /// <inheritdoc />
     public class AmsEventHandler : IEventHandler

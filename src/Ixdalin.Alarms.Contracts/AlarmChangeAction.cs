@@ -1,0 +1,9 @@
+namespace Ixdalin.Alarms.Contracts
+{
+    public enum AlarmChangeAction
+    {
+        Added,
+        Removed,
+        Resolved
+    }
+}
