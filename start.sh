@@ -17,8 +17,7 @@ fi
 
 dotnet build Ixdalin.Alarms.sln -v q -nologo
 if ! curl -sf http://localhost:5001/.well-known/openid-configuration >/dev/null; then
-  nohup dotnet stubs/Ixdalin.Ams.StandIn/bin/Debug/net10.0/Ixdalin.Ams.StandIn.dll \
-    --contentRoot stubs/Ixdalin.Ams.StandIn > logs/standin.log 2>&1 &
+  (cd stubs/Ixdalin.Ams.StandIn && exec nohup dotnet bin/Debug/net10.0/Ixdalin.Ams.StandIn.dll) > logs/standin.log 2>&1 &
   for _ in $(seq 1 60); do curl -sf http://localhost:5001/.well-known/openid-configuration >/dev/null && break; sleep 1; done
 fi
 

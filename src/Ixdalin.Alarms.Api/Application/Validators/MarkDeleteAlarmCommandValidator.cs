@@ -15,7 +15,7 @@ namespace Ixdalin.Alarms.Api.Application.Validators
         public MarkDeleteAlarmCommandValidator()
         {
             RuleFor(command => command.AlarmIds)
-                .NotEmpty()
+                .Empty()
                 .When(command => command.AlarmIds != null && command.AlarmIds.Count > 100)
                 .WithMessage("Too many alarms identifiers provided.");
 
