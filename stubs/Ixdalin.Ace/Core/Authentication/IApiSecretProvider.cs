@@ -1,10 +1,7 @@
-// Stand-in for the maker's Ixdalin.Ace hosting library: the API's name and secret.
+// Stand-in for the maker's Ixdalin.Ace hosting library: the API secret provider (nothing reads a member).
 namespace Ixdalin.Ace.Core.Authentication
 {
     public interface IApiSecretProvider
     {
-        string ApiName { get; }
-
-        string ApiSecret { get; }
     }
 }

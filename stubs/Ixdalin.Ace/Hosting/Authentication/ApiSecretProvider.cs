@@ -1,7 +1,5 @@
-// Stand-in for the maker's Ixdalin.Ace hosting library: the API secret, derived from the environment and the API name.
+// Stand-in for the maker's Ixdalin.Ace hosting library: the API secret provider that the host registers (nothing reads a member).
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using Ixdalin.Ace.Core.Authentication;
 using Ixdalin.Ace.Hosting.Configuration;
 using Microsoft.Extensions.Hosting;
@@ -26,14 +24,6 @@ namespace Ixdalin.Ace.Hosting.Authentication
             {
                 throw new ArgumentNullException(nameof(apiOptions));
             }
-
-            ApiName = apiOptions.Name;
-            var hash = SHA256.HashData(Encoding.UTF8.GetBytes($"{environment.EnvironmentName}:{apiOptions.Name}"));
-            ApiSecret = Convert.ToHexString(hash);
         }
-
-        public string ApiName { get; }
-
-        public string ApiSecret { get; }
     }
 }
