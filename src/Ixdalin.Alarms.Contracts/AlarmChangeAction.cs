@@ -4,6 +4,7 @@ namespace Ixdalin.Alarms.Contracts
     {
         Added,
         Removed,
-        Resolved
+        Resolved,
+        Updated
     }
 }

@@ -110,6 +110,16 @@ namespace Ixdalin.Alarms.Api.Tests
             Assert.Equal(Contracts.AlarmPriority.Normal, _mediator.Sent[1].AlarmPriority);
         }
 
+        [Fact]
+        public async Task AreaEvent_WithAPointNameButNoSourceIds_StillRaisesTheAlarm()
+        {
+            _rules.Add(Rule(new AlarmEventTrigger { EventTypeId = "AREA.ALARM.INTRUSION", EventDomainId = "IP", EventSourceIds = new List<string>() }));
+            var ev = Event("AREA.ALARM.INTRUSION", "IP", null);
+            ev.Properties["PointName"] = "Window 3";
+            await _handler.HandleEventAsync(ev);
+            Assert.Empty(Assert.Single(_mediator.Sent).AlarmDetails);
+        }
+
         private class RuleCache : List<AlarmRule>, IAlarmRuleCache
         {
             public Task<IReadOnlyList<AlarmRule>> GetRulesAsync() => Task.FromResult<IReadOnlyList<AlarmRule>>(this);
@@ -169,6 +179,11 @@ namespace Ixdalin.Alarms.Api.Tests
             Assert.NotNull(alarm.ResolvedOn);
             Assert.IsType<AlarmResolved>(alarm.DomainEvents.Last());
             Assert.Equal(new[] { "AlarmStatus", "Description", "Resolution", "ResolvedBy", "ResolvedOn" }, alarm.AlarmHistories.Single().NewValues.Keys.OrderBy(k => k));
+
+            var resolvedOn = alarm.ResolvedOn;
+            alarm.UpdateAlarm(null, null, null, "locksmith billed", null, AlarmStatus.Closed, null, "carl");
+            Assert.Equal((resolvedOn, "ben", "extinguished", "locksmith billed"), (alarm.ResolvedOn, alarm.ResolvedBy, alarm.Resolution, alarm.Notes));
+            Assert.IsType<AlarmUpdated>(alarm.DomainEvents.Last());
         }
 
         [Fact]

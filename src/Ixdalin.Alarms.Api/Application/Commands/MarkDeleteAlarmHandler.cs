@@ -14,7 +14,7 @@ namespace Ixdalin.Alarms.Api.Application.Commands
 {
     public class MarkDeleteAlarmHandler : IRequestHandler<MarkDeleteAlarmCommand, ApiResponse>
     {
-        private static readonly ManualResetEventSlim Lock = new ManualResetEventSlim(false);
+        private static readonly SemaphoreSlim Lock = new SemaphoreSlim(1, 1);
         private readonly ILogger<MarkDeleteAlarmHandler> _logger;
         private readonly IAlarmRepository _alarmRepository;
         private readonly IUserService _userService;
@@ -49,8 +49,8 @@ namespace Ixdalin.Alarms.Api.Application.Commands
 
             if (request.DeleteOlderThan.HasValue)
             {
-                _logger.LogTrace("MarkDelete of alarms older than specified date (lock={0})", Lock.IsSet);
-                return Lock.IsSet ? ApiResponse.Failed(System.Net.HttpStatusCode.Conflict) : await DeleteByDateTime(user, request.DeleteOlderThan.Value, request.Resolution, cancellationToken);
+                _logger.LogTrace("MarkDelete of alarms older than specified date (lock={0})", Lock.CurrentCount == 0);
+                return !Lock.Wait(0) ? ApiResponse.Failed(System.Net.HttpStatusCode.Conflict) : await DeleteByDateTime(user, request.DeleteOlderThan.Value, request.Resolution, cancellationToken);
             }
             return ApiResponse.Failed(System.Net.HttpStatusCode.BadRequest);
         }
@@ -59,7 +59,6 @@ namespace Ixdalin.Alarms.Api.Application.Commands
         {
             try
             {
-                Lock.Set();
                 _logger.LogInformation("Starting mark deletion for alarms older than date: {0}", olderThan);
                 var affectedAlarms = await _alarmRepository.MarkDeleteAlarmsAsync(olderThan, user, resolution);
                 _logger.LogInformation("Mark deleting {0} alarms older than date: {1}", affectedAlarms, olderThan);
@@ -75,7 +74,7 @@ namespace Ixdalin.Alarms.Api.Application.Commands
             }
             finally
             {
-                Lock.Reset();
+                Lock.Release();
             }
 
             return ApiResponse.Success;

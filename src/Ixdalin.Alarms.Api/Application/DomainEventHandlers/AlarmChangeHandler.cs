@@ -75,7 +75,7 @@ namespace Ixdalin.Alarms.Api.Application.DomainEventHandlers
         /// <inheritdoc />
         public async Task Handle(AlarmUpdated notification, CancellationToken cancellationToken)
         {
-            await SendAsync(AlarmChangeAction.Resolved, notification.Alarm, cancellationToken);
+            await SendAsync(AlarmChangeAction.Updated, notification.Alarm, cancellationToken);
         }
 
         /// <inheritdoc />

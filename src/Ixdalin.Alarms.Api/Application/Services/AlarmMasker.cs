@@ -65,7 +65,7 @@ namespace Ixdalin.Alarms.Api.Application.Services
                 {
                     try
                     {
-                        var alarmsToGo = alarms.Where(x => x.AlarmDetails.Count > 0).Select(x => x.AlarmDetails.First().EventGuid).ToHashSet();
+                        var alarmsToGo = alarms.Where(x => x.AlarmDetails?.Count > 0).Select(x => x.AlarmDetails.First().EventGuid).ToHashSet();
                         await FetchEventsByGuidAsync(alarmsToProcess, eventGuids, alarmsToGo);
                         if (alarmsToGo.Count > 0)
                         {
@@ -89,7 +89,7 @@ namespace Ixdalin.Alarms.Api.Application.Services
             HashSet<Guid> alarmsToGo)
         {
             var alarmsToGo1 = alarmsToProcess
-                .Where(x => x.AlarmDetails.Count > 0 && x.AlarmDetails.First().EventExternId != "0").ToList();
+                .Where(x => x.AlarmDetails?.Count > 0 && x.AlarmDetails.First().EventExternId != "0").ToList();
        
             var keys = alarmsToGo1
                     .Where(x => alarmsToGo.Contains(x.AlarmDetails.First().EventGuid))

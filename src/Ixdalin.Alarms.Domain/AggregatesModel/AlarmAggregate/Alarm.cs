@@ -80,7 +80,7 @@ namespace Ixdalin.Alarms.Domain.AggregatesModel.AlarmAggregate
             Notes = notes ?? Notes;
             AlarmPriority = priority ?? AlarmPriority;
             AlarmStatus = status ?? AlarmStatus;
-            if (Equals(AlarmStatus, AlarmStatus.Closed))
+            if (Equals(AlarmStatus, AlarmStatus.Closed) && before[nameof(AlarmStatus)] != AlarmStatus.Closed.Name)
             {
                 Resolve(user, resolution);
                 AddHistory(before, user);

@@ -154,8 +154,8 @@ namespace Ixdalin.Alarms.Api.Application.Services.Events
 
                 if (ev.Properties.TryGetValue("PointName", out var pointName))
                 {
-                    var pointId = ev.Properties.TryGetValue("PointId", out var propertyValue) ? propertyValue : sourcesOfAlarm.Last().SourceId;
-                    var pointDivisionId = ev.Properties.TryGetValue("PointDivisionId", out var propertyValueDivision) ? propertyValueDivision : sourcesOfAlarm.Last().SourceDivisionId;
+                    var pointId = ev.Properties.TryGetValue("PointId", out var propertyValue) ? propertyValue : sourcesOfAlarm.LastOrDefault()?.SourceId;
+                    var pointDivisionId = ev.Properties.TryGetValue("PointDivisionId", out var propertyValueDivision) ? propertyValueDivision : sourcesOfAlarm.LastOrDefault()?.SourceDivisionId;
                     sourcesOfAlarm.Add(new SourceEntity(pointId, pointName, pointDivisionId));
                 }
             }

@@ -85,7 +85,7 @@ namespace Ixdalin.Alarms.Api.Application.Services.Sessions
                 var user = GetUser();
                 var divisions = GetUserDivisions(principal);
                 var claims = principal.Claims.Select(x => new Ixdalin.MessageBroker.Contracts.Payloads.Claim(x.Type, x.Value)).ToList();
-                return new UserContext(user.Username, user.WorkstationName, claims, divisions);
+                return new UserContext(user?.Username, user?.WorkstationName, claims, divisions);
             }
         }
 
