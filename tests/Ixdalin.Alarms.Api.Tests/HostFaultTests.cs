@@ -8,8 +8,11 @@ using Ixdalin.Alarms.Api.Models;
 using Ixdalin.Alarms.Contracts;
 using Ixdalin.Alarms.Domain.AggregatesModel.AlarmAggregate;
 using Ixdalin.Alarms.Domain.Models;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using Newtonsoft.Json;
 using Xunit;
 using static Ixdalin.Alarms.Api.Tests.HostFixture;
 
@@ -81,6 +84,10 @@ namespace Ixdalin.Alarms.Api.Tests
 
             Assert.True(results[0].Successful);
             Assert.Equal((false, 409), (results[1].Successful, results[1].Error.Code));
+            var settings = _host.Factory.Services.GetRequiredService<IOptions<MvcNewtonsoftJsonOptions>>().Value.SerializerSettings;
+            var body = JsonConvert.SerializeObject(ApiResponse.Failed(results[1].Error.Code, results[1].Error.Exception), settings);
+            Assert.Contains("\"code\": 409", body);
+            Assert.DoesNotContain("StackTrace", body);
         }
 
         [Fact]

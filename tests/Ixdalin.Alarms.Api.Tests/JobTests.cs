@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -144,6 +145,8 @@ namespace Ixdalin.Alarms.Api.Tests
             var alarm = await GetAlarmAsync(alarmId);
             Assert.Equal((alarmId, "dev1", "dev1"), (alarm.Id, alarm.SourceId, alarm.AlarmDetails.Single().EventSourceId));
             Assert.Null(await GetAlarmAsync(Guid.NewGuid()));
+            var raw = await (await _host.ClientAsync()).GetStringAsync($"api/Alarms/{alarmId}");
+            Assert.Contains("\n  \"alarmStatus\": \"New\"", raw);
         }
 
         [Fact]
@@ -236,13 +239,13 @@ namespace Ixdalin.Alarms.Api.Tests
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var connection = await _host.ConnectAsync("admin");
-            var added = new TaskCompletionSource<AlarmChangeNotification>();
-            connection.On<AlarmChangeNotification>("OnAlarmChanged", n => added.TrySetResult(n));
+            var notifications = new ConcurrentQueue<AlarmChangeNotification>();
+            connection.On<AlarmChangeNotification>("OnAlarmChanged", n => notifications.Enqueue(n));
             var alarmId = await _host.RaiseAsync(ruleId);
-            var notification = await added.Task.WaitAsync(TimeSpan.FromSeconds(10));
-            Assert.Equal((alarmId, AlarmChangeAction.Added), (notification.AlarmId, notification.Action));
-
             await PutAsync(await _host.ClientAsync(), "accept", new { alarmId });
+            Assert.True(await EventuallyAsync(() => Task.FromResult(notifications.Count(n => n.AlarmId == alarmId) == 2)));
+            Assert.Equal(new[] { AlarmChangeAction.Added, AlarmChangeAction.Updated }, notifications.Where(n => n.AlarmId == alarmId).Select(n => n.Action));
+
             await connection.DisposeAsync();
             Assert.True(await EventuallyAsync(async () => (await GetAlarmAsync(alarmId)).AlarmStatus == Contracts.AlarmStatus.New));
         }

@@ -15,7 +15,11 @@ namespace Ixdalin.Alarms.Api.Configuration
 				{
 					options.SuppressMapClientErrors = true;
 				})
-				.AddNewtonsoftJson()
+				.AddNewtonsoftJson(options =>
+				{
+					options.SerializerSettings.Formatting = Formatting.Indented;
+					options.SerializerSettings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
+				})
 				.AddJsonOptions(options =>
 				{
 					options.JsonSerializerOptions.WriteIndented = true;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
 
 namespace Ixdalin.Alarms.Api.Models
 {
@@ -8,6 +9,7 @@ namespace Ixdalin.Alarms.Api.Models
         public string Message { get; set; } = default!;
         [Required]
         public int Code { get; set; } = default!;
+        [IgnoreDataMember]
         public Exception Exception { get; set; } = default!;
     }
 }
