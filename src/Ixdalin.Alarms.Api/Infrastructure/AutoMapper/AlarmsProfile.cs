@@ -12,14 +12,14 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
     {
         public AlarmsProfile()
         {
-            _ = CreateMap<AlarmDomain, AlarmModel>()
+            CreateMap<AlarmDomain, AlarmModel>()
                 .ForMember(d => d.AlarmRule, opt => opt.MapFrom(src => src.AlarmRule))
                 .ForMember(d => d.AlarmDetails, opt => opt.MapFrom(src => src.AlarmDetails))
                 .ForMember(d => d.AlarmStatus, opt => opt.MapFrom(src => src.AlarmStatus))
                 .ForMember(d => d.AlarmPriority, opt => opt.MapFrom(src => src.AlarmPriority))
                 .ForMember(d => d.AlarmCategory, opt => opt.MapFrom(src => src.AlarmCategory));
 
-            _ = CreateMap<AlarmDomain, AlarmAuditTrailModel>()
+            CreateMap<AlarmDomain, AlarmAuditTrailModel>()
                 .ForMember(d => d.AlarmRule, opt => opt.MapFrom(src => src.AlarmRule))
                 .ForMember(d => d.AlarmDetails, opt => opt.MapFrom(src => src.AlarmDetails))
                 .ForMember(d => d.AlarmStatus, opt => opt.MapFrom(src => src.AlarmStatus))
@@ -27,7 +27,7 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
                 .ForMember(d => d.AlarmHistories, opt => opt.MapFrom(src => src.AlarmHistories))
                 .ForMember(d => d.AlarmCategory, opt => opt.MapFrom(src => src.AlarmCategory));
 
-            _ = CreateMap<AlarmDetailDomain, AlarmDetailModel>()
+            CreateMap<AlarmDetailDomain, AlarmDetailModel>()
                 .ForMember(d => d.EventGuid, opt => opt.MapFrom(src => src.EventGuid))
                 .ForMember(d => d.EventExternId, opt => opt.MapFrom(src => src.EventExternId))
                 .ForMember(d => d.EventDomainId, opt => opt.MapFrom(src => src.EventDomainId));
@@ -41,20 +41,20 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
             CreateMap<AlarmCategory, Contracts.AlarmCategory>()
                 .ConvertUsing(src => (Contracts.AlarmCategory)src.Id);
 
-            _ = CreateMap<AlarmHistory, AlarmHistoryModel>();
+            CreateMap<AlarmHistory, AlarmHistoryModel>();
 
             // Rule
 
-            _ = CreateMap<Domain.AggregatesModel.AlarmRuleAggregate.AlarmRule, AlarmRuleModel>()
+            CreateMap<Domain.AggregatesModel.AlarmRuleAggregate.AlarmRule, AlarmRuleModel>()
                 .ForMember(d => d.Id, opt => opt.MapFrom(src => src.Id))
                 .ForMember(d => d.DefaultPriority, opt => opt.MapFrom(src => src.DefaultPriority))
                 .ForMember(d => d.AlarmCategory, opt => opt.MapFrom(src => src.Category))
                 .ForMember(d => d.EventTriggers, opt => opt.MapFrom(src => src.EventTriggers));
 
-            _ = CreateMap<Domain.AggregatesModel.AlarmRuleAggregate.AlarmEventTrigger, AlarmEventTriggerModel>()
+            CreateMap<Domain.AggregatesModel.AlarmRuleAggregate.AlarmEventTrigger, AlarmEventTriggerModel>()
                 .ForMember(d => d.PriorityOverride, opt => opt.MapFrom(src => src.PriorityOverride));
 
-            _ = CreateMap<AlarmModel, AlarmDomain>()
+            CreateMap<AlarmModel, AlarmDomain>()
                 .ForMember(d => d.AlarmRule, opt => opt.MapFrom(src => src.AlarmRule))
                 .ForMember(d => d.AlarmDetails, opt => opt.MapFrom(src => src.AlarmDetails))
                 .ForMember(d => d.AlarmStatus, opt => opt.MapFrom(src => src.AlarmStatus))
@@ -63,7 +63,7 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
                 .ForMember(d => d.RowVersion, opt => opt.Ignore())
                 .ForMember(d => d.AlarmHistories, opt => opt.Ignore());
 
-            _ = CreateMap<AlarmDetailModel, AlarmDetailDomain>()
+            CreateMap<AlarmDetailModel, AlarmDetailDomain>()
                 .ForMember(d => d.EventDomainId, opt => opt.MapFrom(src => src.EventDomainId));
 
             CreateMap<Contracts.AlarmStatus, AlarmStatus>()
@@ -75,18 +75,18 @@ namespace Ixdalin.Alarms.Api.Infrastructure.AutoMapper
             CreateMap<Contracts.AlarmCategory, AlarmCategory>()
                 .ConvertUsing(src => GetCategory(src));
 
-            _ = CreateMap<AlarmHistoryModel, AlarmHistory>();
+            CreateMap<AlarmHistoryModel, AlarmHistory>();
 
-            _ = CreateMap<AlarmRuleModel, Domain.AggregatesModel.AlarmRuleAggregate.AlarmRule>()
+            CreateMap<AlarmRuleModel, Domain.AggregatesModel.AlarmRuleAggregate.AlarmRule>()
                 .ForMember(d => d.EventTriggers, opt => opt.MapFrom(src => src.EventTriggers))
                 .ForMember(d => d.Category, opt => opt.MapFrom(src => src.AlarmCategory))
                 .ForMember(d => d.Alarms, opt => opt.Ignore())
                 .ForMember(d => d.RowVersion, opt => opt.Ignore());
 
-            _ = CreateMap<AlarmEventTriggerModel, Domain.AggregatesModel.AlarmRuleAggregate.AlarmEventTrigger>()
+            CreateMap<AlarmEventTriggerModel, Domain.AggregatesModel.AlarmRuleAggregate.AlarmEventTrigger>()
                 .ForMember(d => d.PriorityOverride, opt => opt.MapFrom(src => src.PriorityOverride));
 
-            _ = CreateMap<AlarmHistoryQuery, AlarmQuery>()
+            CreateMap<AlarmHistoryQuery, AlarmQuery>()
                 .ForMember(dest => dest.Owner, opt => opt.MapFrom(src => src.Owner))
                 .ForMember(dest => dest.AlarmRuleId, opt => opt.MapFrom(src => src.AlarmRuleId))
                 .ForMember(dest => dest.CreatedFrom, opt => opt.MapFrom(src => src.CreatedFrom))
