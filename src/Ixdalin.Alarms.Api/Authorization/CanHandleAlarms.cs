@@ -33,9 +33,9 @@ namespace Ixdalin.Alarms.Api.Authorization
     /// </summary>
     internal class CanHandleAlarmsRequirement : IAuthorizationRequirement
     {
-        internal bool IsAuthorized(ClaimsPrincipal claimsPrinciple)
+        internal bool IsAuthorized(ClaimsPrincipal claimsPrincipal)
         {
-            return claimsPrinciple?.Claims?.Any(x => x.IsAlarmCategoryClaim()) == true;
+            return claimsPrincipal?.Claims?.Any(x => x.IsAlarmCategoryClaim()) == true;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 
 			services.AddAuthorization(options =>
 			{
-				var schemas = options.DefaultPolicy.AuthenticationSchemes.ToArray();
+				var schemes = options.DefaultPolicy.AuthenticationSchemes.ToArray();
 
 				options.DefaultPolicy = new AuthorizationPolicyBuilder("Bearer")
 					.RequireAuthenticatedUser()
@@ -35,7 +35,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 					policy
 						.RequireAuthenticatedUser()
 						.RequireClaim("http://boschsecurity.com/claims/configalarms", "True")
-						.AddAuthenticationSchemes(schemas);
+						.AddAuthenticationSchemes(schemes);
 				});
 
 				options.AddPolicy("ViewAlarmsChangeLog", policy =>
@@ -43,7 +43,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 					policy
 						.RequireAuthenticatedUser()
 						.RequireClaim("http://boschsecurity.com/claims/viewalarmschangelog", "True")
-						.AddAuthenticationSchemes(schemas);
+						.AddAuthenticationSchemes(schemes);
 				});
 
 				options.AddPolicy("CanHandleAlarms", new AuthorizationPolicyBuilder("Bearer")

@@ -24,13 +24,13 @@ namespace Ixdalin.Alarms.Api.Consumers
 
 		public Task Consume(ConsumeContext<IEventCreatedFact> context)
 		{
-			MessageBroker.Contracts.Payloads.AmsEvent eventFact = context.Message?.Event;
-			if (eventFact == null)
+			MessageBroker.Contracts.Payloads.AmsEvent amsEvent = context.Message?.Event;
+			if (amsEvent == null)
 			{
 				return Task.CompletedTask;
 			}
 
-			return _eventHandler.HandleEventAsync(eventFact);
+			return _eventHandler.HandleEventAsync(amsEvent);
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Ixdalin.Alarms.Api.Controllers
 		[HttpGet("active_count_new")]
 		[Produces("application/json", Type = typeof(int))]
 		[SwaggerOperation(OperationId = "Alarms_GetNumberOfNewAlarms", Tags = new[] { "Alarms" })]
-		public async Task<IActionResult> GetNumberONewAlarmsAsync()
+		public async Task<IActionResult> GetNumberOfNewAlarmsAsync()
 		{
 			var result = await _alarmService.GetNumberOfNewAlarmsAsync();
 			return Ok(result);

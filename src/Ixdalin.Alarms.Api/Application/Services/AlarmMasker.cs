@@ -88,10 +88,10 @@ namespace Ixdalin.Alarms.Api.Application.Services
         private async Task FetchEventsByExternIdAsync(IEnumerable<Alarm> alarmsToProcess,
             HashSet<Guid> alarmsToGo)
         {
-            var alarmsToGo1 = alarmsToProcess
+            var alarmsWithExternId = alarmsToProcess
                 .Where(x => x.AlarmDetails?.Count > 0 && x.AlarmDetails.First().EventExternId != "0").ToList();
        
-            var keys = alarmsToGo1
+            var keys = alarmsWithExternId
                     .Where(x => alarmsToGo.Contains(x.AlarmDetails.First().EventGuid))
                     .Select(x => x.AlarmDetails.First().EventExternId)
                     .Where(x => x != null)
