@@ -7,24 +7,24 @@ namespace Ixdalin.Alarms.Api.Models
 {
     public class AlarmDetailModel : AlarmDetail
     {
-        public string EventSourceId { get; set; } = default!;
+        public string EventSourceId { get; set; }
         
-        public string EventSourceName { get; set; } = default!;
-        
-        [IgnoreDataMember]
-        public Guid EventGuid { get; set; } = default!;
+        public string EventSourceName { get; set; }
         
         [IgnoreDataMember]
-        public string EventExternId { get; set; } = default!;
+        public Guid EventGuid { get; set; }
         
-        public DateTimeOffset EventTimestamp { get; set; } = default!;
+        [IgnoreDataMember]
+        public string EventExternId { get; set; }
         
-        public string EventDomainId { get; set; } = default!;
+        public DateTimeOffset EventTimestamp { get; set; }
+        
+        public string EventDomainId { get; set; }
 
-        public string EventTypeId { get; set; } = default!;
+        public string EventTypeId { get; set; }
         
         [IgnoreDataMember]
-        public string EventName { get; set; } = default!;
+        public string EventName { get; set; }
 
         [IgnoreDataMember]
         public IReadOnlyDictionary<string, string> EventData { get; set; } = new Dictionary<string, string>();

@@ -5,9 +5,9 @@ namespace Ixdalin.Alarms.Api.Models
 {
     public class AlarmEventTriggerModel : AlarmEventTrigger
     {
-        public IEnumerable<string> EventSourceIds { get; set; } = default!;
-        public string EventTypeId { get; set; } = default!;
-        public string? EventDomainId { get; set; }
+        public IEnumerable<string> EventSourceIds { get; set; }
+        public string EventTypeId { get; set; }
+        public string EventDomainId { get; set; }
         public AlarmPriority? PriorityOverride { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Ixdalin.Alarms.Api.Models
     {
         [Required]
         public DateTimeOffset ChangedOn { get; set; }
-        public string ChangedBy { get; set; } = default!;
+        public string ChangedBy { get; set; }
         public IReadOnlyDictionary<string, string> OldValues { get; set; } = new Dictionary<string, string>();
         public IReadOnlyDictionary<string, string> NewValues { get; set; } = new Dictionary<string, string>();
     }

@@ -16,7 +16,7 @@ namespace Ixdalin.Alarms.Api.Models
         public Guid? AlarmRuleId { get; set; }
 
         [IgnoreDataMember] 
-        public AlarmRuleModel AlarmRule { get; set; } = default!;
+        public AlarmRuleModel AlarmRule { get; set; }
 
         [IgnoreDataMember]
         AlarmRule Contracts.Alarm.AlarmRule => AlarmRule;
@@ -25,22 +25,22 @@ namespace Ixdalin.Alarms.Api.Models
         public Guid Id { get; set; }
 
         [DataMember, Required] 
-        public string Name { get; set; } = default!;
+        public string Name { get; set; }
 
         [DataMember] 
-        public string Description { get; set; } = default!;
+        public string Description { get; set; }
 
         [DataMember] 
-        public string Instructions { get; set; } = default!;
+        public string Instructions { get; set; }
 
         [DataMember] 
-        public string Notes { get; set; } = default!;
+        public string Notes { get; set; }
 
         [DataMember, Required] 
-        public string SourceId { get; set; } = default!;
+        public string SourceId { get; set; }
         
         [DataMember]
-        public IEnumerable<AlarmDetailModel> AlarmDetails { get; set; } = default!;
+        public IEnumerable<AlarmDetailModel> AlarmDetails { get; set; }
 
         [IgnoreDataMember]
         IEnumerable<AlarmDetail> Contracts.Alarm.AlarmDetails => AlarmDetails;
@@ -55,33 +55,33 @@ namespace Ixdalin.Alarms.Api.Models
         public AlarmCategory AlarmCategory { get; set; }
 
         [DataMember] 
-        public string Owner { get; set; } = default!;
+        public string Owner { get; set; }
 
         [DataMember, Required] 
         public DateTimeOffset CreatedOn { get; set; }
 
         [DataMember, Required] 
-        public string CreatedBy { get; set; } = default!;
+        public string CreatedBy { get; set; }
 
         [DataMember]
         public DateTimeOffset? LastUpdatedOn { get; set; }
 
         [DataMember]
-        public string LastUpdatedBy { get; set; } = default!;
+        public string LastUpdatedBy { get; set; }
 
         [DataMember] 
         public DateTimeOffset? ResolvedOn { get; set; }
 
         [DataMember] 
-        public string ResolvedBy { get; set; } = default!;
+        public string ResolvedBy { get; set; }
 
         [DataMember] 
-        public string Resolution { get; set; } = default!;
+        public string Resolution { get; set; }
 
         [IgnoreDataMember]
         IEnumerable<AlarmHistory> Contracts.Alarm.AlarmHistories => Enumerable.Empty<AlarmHistory>();
 
         [IgnoreDataMember]
-        public string DivisionId { get; set; } = default!;
+        public string DivisionId { get; set; }
     }
 }

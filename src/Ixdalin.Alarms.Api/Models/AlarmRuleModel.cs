@@ -13,25 +13,25 @@ namespace Ixdalin.Alarms.Api.Models
         public Guid Id { get; set; }
 
         [DataMember, Required] 
-        public string Name { get; set; } = default!;
+        public string Name { get; set; }
 
         [DataMember] 
-        public string Description { get; set; } = default!;
+        public string Description { get; set; }
 
         [DataMember] 
-        public string Instructions { get; set; } = default!;
+        public string Instructions { get; set; }
 
         [DataMember, Required]
         public AlarmCategory AlarmCategory { get; set; }
 
         [DataMember] 
-        public IEnumerable<string> Tags { get; set; } = default!;
+        public IEnumerable<string> Tags { get; set; }
 
         [DataMember, Required] 
         public AlarmPriority DefaultPriority { get; set; }
 
         [DataMember] 
-        public IEnumerable<AlarmEventTriggerModel> EventTriggers { get; set; } = default!;
+        public IEnumerable<AlarmEventTriggerModel> EventTriggers { get; set; }
         
         [IgnoreDataMember] 
         IEnumerable<AlarmEventTrigger> Contracts.AlarmRule.EventTriggers => EventTriggers;

@@ -6,10 +6,10 @@ namespace Ixdalin.Alarms.Api.Models
 {
     public class ApiError
     {
-        public string Message { get; set; } = default!;
+        public string Message { get; set; }
         [Required]
-        public int Code { get; set; } = default!;
+        public int Code { get; set; }
         [IgnoreDataMember]
-        public Exception Exception { get; set; } = default!;
+        public Exception Exception { get; set; }
     }
 }

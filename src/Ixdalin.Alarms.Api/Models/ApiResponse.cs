@@ -9,8 +9,8 @@ namespace Ixdalin.Alarms.Api.Models
     public class ApiResponse
     {
         [Required]
-        public bool Successful { get; set; } = default!;
-        public ApiError Error { get; set; } = default!;
+        public bool Successful { get; set; }
+        public ApiError Error { get; set; }
 
         public static ApiResponse Success => new ApiResponse { Successful = true };
 
@@ -42,6 +42,6 @@ namespace Ixdalin.Alarms.Api.Models
 
     public class ApiResponse<T> : ApiResponse
     {
-        public T Payload { get; set; } = default!;
+        public T Payload { get; set; }
     }
 }
