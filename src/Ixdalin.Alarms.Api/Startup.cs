@@ -136,8 +136,8 @@ namespace Ixdalin.Alarms.Api
             {
                 AuthorityUrl = AlarmApiOptions.AuthorityUrl
             };
-            apiOptions.SetDefaultOptions(httpServerConfiguration, "AlarmsApi",
-                "Access Management System Alarms API");
+            apiOptions.SetDefaultOptions(httpServerConfiguration, ApiConstants.Scope,
+                ApiConstants.FullDisplayName);
             services.AddSingleton(apiOptions);
 
             var hostingOptions = Configuration.GetSection(nameof(HostingOptions)).Get<HostingOptions>();

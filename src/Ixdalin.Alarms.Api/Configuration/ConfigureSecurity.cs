@@ -30,7 +30,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 					.RequireAuthenticatedUser()
 					.Build();
 
-				options.AddPolicy("ConfigAlarmCategories", policy =>
+				options.AddPolicy(AlarmsApiPolicies.ConfigAlarmCategories, policy =>
 				{
 					policy
 						.RequireAuthenticatedUser()
@@ -38,7 +38,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 						.AddAuthenticationSchemes(schemes);
 				});
 
-				options.AddPolicy("ViewAlarmsChangeLog", policy =>
+				options.AddPolicy(AlarmsApiPolicies.ViewAlarmsChangeLog, policy =>
 				{
 					policy
 						.RequireAuthenticatedUser()
@@ -46,7 +46,7 @@ namespace Ixdalin.Alarms.Api.Configuration
 						.AddAuthenticationSchemes(schemes);
 				});
 
-				options.AddPolicy("CanHandleAlarms", new AuthorizationPolicyBuilder("Bearer")
+				options.AddPolicy(AlarmsApiPolicies.CanHandleAlarms, new AuthorizationPolicyBuilder("Bearer")
 					.RequireAuthenticatedUser()
 					.AddRequirements(new CanHandleAlarmsRequirement())
 					.Build());

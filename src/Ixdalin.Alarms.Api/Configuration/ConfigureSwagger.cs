@@ -45,7 +45,7 @@ namespace Ixdalin.Alarms.Api.Configuration
                         {
                             AuthorizationUrl = new Uri(authority + "connect/authorize"),
                             TokenUrl = new Uri(authority + "connect/token"),
-                            Scopes = new Dictionary<string, string> { { "AlarmsApi", "Access Management System Alarms API" } }
+                            Scopes = new Dictionary<string, string> { { ApiConstants.Scope, ApiConstants.FullDisplayName } }
                         }
                     }
                 });
@@ -62,7 +62,7 @@ namespace Ixdalin.Alarms.Api.Configuration
                                 Id = "oauth2"
                             }
                         },
-                        new[] { "AlarmsApi" }
+                        new[] { ApiConstants.Scope }
                     },
                 });
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Ixdalin.Alarms.Api.Application.Services;
+using Ixdalin.Alarms.Api.Authorization;
 using Ixdalin.Alarms.Api.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -12,7 +13,7 @@ namespace Ixdalin.Alarms.Api.Controllers
     [ApiVersion("1.0")]
     [Route("api/[controller]")]
     [ApiController]
-    [Authorize("ViewAlarmsChangeLog")]
+    [Authorize(AlarmsApiPolicies.ViewAlarmsChangeLog)]
     public class AlarmHistoryController : ControllerBase
     {
         private readonly IAlarmHistoryService _alarmHistoryService;

@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using AutoMapper;
 using Ixdalin.Alarms.Api.Application.Commands;
+using Ixdalin.Alarms.Api.Authorization;
 using Ixdalin.Alarms.Api.Models;
 using Ixdalin.Alarms.Domain.AggregatesModel.AlarmRuleAggregate;
 using MediatR;
@@ -18,7 +19,7 @@ namespace Ixdalin.Alarms.Api.Controllers
     [ApiVersion("1.0")]
     [Route("api/[controller]")]
     [ApiController]
-    [Authorize("ConfigAlarmCategories")]
+    [Authorize(AlarmsApiPolicies.ConfigAlarmCategories)]
     public class AlarmRulesController : ControllerBase
     {
         private readonly ILogger<AlarmRulesController> _logger;

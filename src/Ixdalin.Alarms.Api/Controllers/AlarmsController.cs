@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Ixdalin.Alarms.Api.Application.Commands;
 using Ixdalin.Alarms.Api.Application.Services;
+using Ixdalin.Alarms.Api.Authorization;
 using Ixdalin.Alarms.Api.Models;
 using MediatR;
 using Microsoft.AspNetCore.Authorization;
@@ -18,7 +19,7 @@ namespace Ixdalin.Alarms.Api.Controllers
 	/// Handles alarms.
 	/// </summary>
 	[ApiVersion("1.0")]
-	[Authorize(Policy = "CanHandleAlarms")]
+	[Authorize(Policy = AlarmsApiPolicies.CanHandleAlarms)]
 	[Route("api/[controller]")]
 	[ApiController]
 	public class AlarmsController : ControllerBase

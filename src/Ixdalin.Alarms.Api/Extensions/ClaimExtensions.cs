@@ -1,5 +1,6 @@
 using System;
 using System.Security.Claims;
+using Ixdalin.Alarms.Api.Authorization;
 
 namespace Ixdalin.Alarms.Api.Extensions
 {
@@ -11,10 +12,10 @@ namespace Ixdalin.Alarms.Api.Extensions
 
             return claimType switch 
             {
-                "alarmcategorymaintenance" => claimType,
-                "alarmcategorywarning" => claimType,
-                "alarmcategorycritical" => claimType,
-                "alarmcategorythreat" => claimType,
+                AlarmCategories.AlarmCategoryMaintenanceString => claimType,
+                AlarmCategories.AlarmCategoryWarningString => claimType,
+                AlarmCategories.AlarmCategoryCriticalString => claimType,
+                AlarmCategories.AlarmCategoryThreatString => claimType,
                 _ => null
             };
         }

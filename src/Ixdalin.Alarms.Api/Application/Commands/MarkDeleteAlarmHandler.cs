@@ -70,7 +70,7 @@ namespace Ixdalin.Alarms.Api.Application.Commands
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Mark deleting failed");
-                return ApiResponse.Failed(500, ex);
+                return ApiResponse.Failed((int)System.Net.HttpStatusCode.InternalServerError, ex);
             }
             finally
             {

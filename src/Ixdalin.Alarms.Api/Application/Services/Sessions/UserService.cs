@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Security.Claims;
+using Ixdalin.Alarms.Api.Authorization;
 using Ixdalin.Alarms.Api.Extensions;
 using Ixdalin.Alarms.Domain;
 using Ixdalin.MessageBroker.Contracts.Payloads;
@@ -136,10 +137,10 @@ namespace Ixdalin.Alarms.Api.Application.Services.Sessions
         private static List<string> GetAlarmCategories(ClaimsPrincipal principal)
         {
             var alarmClaims = principal.Claims.Where(claim =>
-                    claim.GetAlarmCategoryString() == "alarmcategorythreat"
-                    || claim.GetAlarmCategoryString() == "alarmcategorycritical"
-                    || claim.GetAlarmCategoryString() == "alarmcategorywarning"
-                    || claim.GetAlarmCategoryString() == "alarmcategorymaintenance")
+                    claim.GetAlarmCategoryString() == AlarmCategories.AlarmCategoryThreatString
+                    || claim.GetAlarmCategoryString() == AlarmCategories.AlarmCategoryCriticalString
+                    || claim.GetAlarmCategoryString() == AlarmCategories.AlarmCategoryWarningString
+                    || claim.GetAlarmCategoryString() == AlarmCategories.AlarmCategoryMaintenanceString)
                 .ToList();
             return alarmClaims.Select(c => c.GetAlarmCategoryString()).ToList();
         }
