@@ -10,7 +10,7 @@ namespace Ixdalin.Alarms.Api.Consumers
 	/// <summary>
 	/// Consumes the AMS domain events.
 	/// </summary>
-	/// <seealso cref="MassTransit.IConsumer&lt;Ixdalin.MessageBroker.Contracts.Facts.Events.IEventCreatedFact&gt;" />
+	/// <seealso cref="IConsumer{IEventCreatedFact}" />
 	public class AmsEventConsumer : IConsumer<IEventCreatedFact>
 	{
 		private readonly ILogger<AmsEventConsumer> _logger;
