@@ -19,7 +19,7 @@ using static Ixdalin.Alarms.Api.Tests.HostFixture;
 namespace Ixdalin.Alarms.Api.Tests
 {
     /// <summary>
-    /// What the jobs rest on, through the host: idempotency, visibility, concurrency and masking.
+    /// What the features rest on, through the host: idempotency, visibility, concurrency and masking.
     /// </summary>
     [Collection(HostCollection.Name)]
     public class HostFaultTests

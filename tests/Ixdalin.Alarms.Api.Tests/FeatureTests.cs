@@ -25,14 +25,14 @@ using static Ixdalin.Alarms.Api.Tests.HostFixture;
 namespace Ixdalin.Alarms.Api.Tests
 {
     /// <summary>
-    /// One test for each job of the API, through the host as Program and Startup build it.
+    /// One test for each feature of the API, through the host as Program and Startup build it.
     /// </summary>
     [Collection(HostCollection.Name)]
-    public class JobTests
+    public class FeatureTests
     {
         private readonly HostFixture _host;
 
-        public JobTests(HostFixture host) => _host = host;
+        public FeatureTests(HostFixture host) => _host = host;
 
         private static string NewType() => "T." + Guid.NewGuid();
 
@@ -43,7 +43,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public void J01_Start_RunsTheHostedServicesOnAutofacWithTheBusUp()
+        public void Start_RunsTheHostedServicesOnAutofacWithTheBusUp()
         {
             var services = _host.Factory.Services;
             Assert.NotNull(services.GetService<ILifetimeScope>());
@@ -56,7 +56,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J02_CreateRule_Returns201AndTheCacheLearnsIt()
+        public async Task CreateRule_Returns201AndTheCacheLearnsIt()
         {
             var type = NewType();
             var ruleId = await _host.CreateRuleAsync(type);
@@ -65,7 +65,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J03_ReadRules_ListsAndGetsOne_404WhenUnknown()
+        public async Task ReadRules_ListsAndGetsOne_404WhenUnknown()
         {
             var ruleId = await _host.CreateRuleAsync(NewType(), Contracts.AlarmCategory.Warning);
             var client = await _host.ClientAsync();
@@ -76,7 +76,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J04_AddEventTrigger_Returns204_422ForATriggerTheRuleHas()
+        public async Task AddEventTrigger_Returns204_422ForATriggerTheRuleHas()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var client = await _host.ClientAsync();
@@ -87,7 +87,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J05_RemoveEventTrigger_Returns204_404ForATriggerTheRuleLacks()
+        public async Task RemoveEventTrigger_Returns204_404ForATriggerTheRuleLacks()
         {
             var type = NewType();
             var ruleId = await _host.CreateRuleAsync(type);
@@ -99,7 +99,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J06_AmsEventOnTheBus_BecomesAnAlarmOfTheMatchingRule()
+        public async Task AmsEventOnTheBus_BecomesAnAlarmOfTheMatchingRule()
         {
             var type = NewType();
             var ruleId = await _host.CreateRuleAsync(type);
@@ -114,7 +114,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J07_ActiveAlarms_ListsTheOpenOnesWithTheEventTextOfTheEventsApi()
+        public async Task ActiveAlarms_ListsTheOpenOnesWithTheEventTextOfTheEventsApi()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var open = await _host.RaiseAsync(ruleId, eventGuid: await PostUnmatchedEventAsync("Glass break"));
@@ -126,7 +126,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J08_Counts_FollowNewAndInProgressAlarms()
+        public async Task Counts_FollowNewAndInProgressAlarms()
         {
             var client = await _host.ClientAsync();
             async Task<(int, int)> CountsAsync() => (await client.GetFromJsonAsync<int>("api/Alarms/active_count_new"),
@@ -139,7 +139,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J09_GetAlarm_ReturnsIt_404WhenUnknown()
+        public async Task GetAlarm_ReturnsIt_404WhenUnknown()
         {
             var alarmId = await _host.RaiseAsync(await _host.CreateRuleAsync(NewType()));
             var alarm = await GetAlarmAsync(alarmId);
@@ -150,7 +150,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J10_AllUsers_ListsTheUsersWhoChangedAlarms()
+        public async Task AllUsers_ListsTheUsersWhoChangedAlarms()
         {
             var alarmId = await _host.RaiseAsync(await _host.CreateRuleAsync(NewType()));
             var client = await _host.ClientAsync("operator");
@@ -161,7 +161,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J11_Accept_PutsTheAlarmInProgressForTheCaller()
+        public async Task Accept_PutsTheAlarmInProgressForTheCaller()
         {
             var alarmId = await _host.RaiseAsync(await _host.CreateRuleAsync(NewType()));
             Assert.Equal(HttpStatusCode.NoContent, (await PutAsync(await _host.ClientAsync(), "accept", new { alarmId })).StatusCode);
@@ -170,7 +170,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J12_Update_ChangesTheGivenFields()
+        public async Task Update_ChangesTheGivenFields()
         {
             var alarmId = await _host.RaiseAsync(await _host.CreateRuleAsync(NewType()));
             var body = new { alarmId, notes = "called guard", alarmPriority = Contracts.AlarmPriority.High, alarmStatus = Contracts.AlarmStatus.OnHold };
@@ -181,7 +181,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J13_Close_ResolvesTheAlarmAndTakesItOutOfTheActiveOnes()
+        public async Task Close_ResolvesTheAlarmAndTakesItOutOfTheActiveOnes()
         {
             var alarmId = await _host.RaiseAsync(await _host.CreateRuleAsync(NewType()));
             Assert.Equal(HttpStatusCode.NoContent, (await PutAsync(await _host.ClientAsync(), "close", new { alarmId, resolution = "false alarm" })).StatusCode);
@@ -192,7 +192,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J14_MarkDelete_ByIdsAndByDate_TheLatterNotifiesAllClients()
+        public async Task MarkDelete_ByIdsAndByDate_TheLatterNotifiesAllClients()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var (first, second) = (await _host.RaiseAsync(ruleId), await _host.RaiseAsync(ruleId));
@@ -210,7 +210,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J15_Reset_PutsTheCallersInProgressAlarmsBackToNew()
+        public async Task Reset_PutsTheCallersInProgressAlarmsBackToNew()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var (mine, theirs) = (await _host.RaiseAsync(ruleId), await _host.RaiseAsync(ruleId));
@@ -222,7 +222,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J16_History_ReturnsTheAlarmsWithTheirChanges()
+        public async Task History_ReturnsTheAlarmsWithTheirChanges()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var alarmId = await _host.RaiseAsync(ruleId);
@@ -235,7 +235,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J17_Hub_PushesNewAlarms_AndADisconnectResetsTheUsersAlarms()
+        public async Task Hub_PushesNewAlarms_AndADisconnectResetsTheUsersAlarms()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var connection = await _host.ConnectAsync("admin");
@@ -251,7 +251,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J18_VersionCommandOnTheBus_IsAnsweredWithAVersionFact()
+        public async Task VersionCommandOnTheBus_IsAnsweredWithAVersionFact()
         {
             async Task<int> CountAsync() => (await StandIn.GetFromJsonAsync<List<JsonElement>>("versions"))
                 .Count(v => v.GetProperty("id").GetString() == "AccessManagementSystemAlarmApi");
@@ -261,7 +261,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J19_Cleaner_DeletesOutdatedClosedAlarmsAndKeepsActiveOnes()
+        public async Task Cleaner_DeletesOutdatedClosedAlarmsAndKeepsActiveOnes()
         {
             var ruleId = await _host.CreateRuleAsync(NewType());
             var (closed, active) = (await _host.RaiseAsync(ruleId), await _host.RaiseAsync(ruleId));
@@ -300,7 +300,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J20_Swagger_ServesTheVersion2DocumentAndTheUi()
+        public async Task Swagger_ServesTheVersion2DocumentAndTheUi()
         {
             var client = _host.Factory.CreateClient();
             var document = await client.GetFromJsonAsync<JsonElement>("swagger/v1/swagger.json");
@@ -311,7 +311,7 @@ namespace Ixdalin.Alarms.Api.Tests
         }
 
         [Fact]
-        public async Task J21_Policies_401WithoutAToken_403WithoutTheClaims()
+        public async Task Policies_401WithoutAToken_403WithoutTheClaims()
         {
             var anonymous = await _host.ClientAsync(null);
             Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync("api/Alarms/active_count_new")).StatusCode);
